@@ -273,7 +273,7 @@ namespace DordStreamAdmin
         public Task<IEnumerable<ViewPage>> GetPageByDate(string date)
         {
             var datetime = DateTime.Parse(date);
-            return Task.FromResult(_PageService.Search(date).Result.OrderByDescending(x=>x.PageDate).Select(x=>new ViewPage()
+            return Task.FromResult(_PageService.Search(datetime).Result.OrderByDescending(x=>x.PageDate).Select(x=>new ViewPage()
             {
                 PageName = x.Title,
                 TitleFirstLetter = x.Title?.FirstOrDefault().ToString(),
@@ -355,8 +355,8 @@ namespace DordStreamAdmin
 
         public Task<IEnumerable<ViewComment>> DeleteComment(IEnumerable<string> PostIds, IEnumerable<string> CommentIds)
         {
-            var value = GetCommentValue(x=>x.Id > 0,MaxCount);
             _CommentServices.Delete(CommentIds,PostIds).Wait();
+            var value = GetCommentValue(x=>x.Id > 0,MaxCount);
             return Task.FromResult(value);
         }
 
@@ -371,7 +371,7 @@ namespace DordStreamAdmin
                 CommentId = x.CommentId,
                 PostId = x.Post.PostId,
                 PostTitle = x.Post.Title,
-                Message = x.Post.Content.Length > 150 ? x.Post.Content.StringLength(150) + "...." : x.Post.Content,
+                Message = x.Content.Length > 150 ? x.Content.StringLength(150) + "...." : x.Content,
             }));
         }
 

@@ -1,0 +1,10 @@
+using Microsoft.Extensions.Hosting;
+
+namespace DordStream.Configuration
+{
+    public interface IConfiguration
+    {
+        string this[string key] { get; }
+        IHostEnvironment HostEnvironment { get; }
+    }
+}
