@@ -78,7 +78,8 @@ namespace DordStream
 
         public Task<IEnumerable<FileModel>> GetFileByDate(string date)
         {
-            return Task.FromResult(GetFiles().Result.Where(x => x.Date.Date == DateTime.Parse(date).Date));
+            var day = DateTime.Parse(date).Date;
+            return Task.FromResult(GetFiles().Result.Where(x => x.Date.Date == day));
         }
     }
 }
