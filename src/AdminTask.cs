@@ -71,7 +71,7 @@ namespace DordStreamAdmin
 
         private IEnumerable<ViewPage> GetPageValue(Func<Page, bool> func, int Count)
         {
-            return _PageService.Get().Result.Where(func).Take(Count).OrderByDescending(x=>x.PageDate).Select(x => new ViewPage
+            return _PageService.Get().Result.Where(func).OrderByDescending(x=>x.PageDate).Take(Count).Select(x => new ViewPage
             {
                 PageName = x.Title,
                 TitleLink = x.Title.StringLength(30),
@@ -84,7 +84,7 @@ namespace DordStreamAdmin
 
         private IEnumerable<ViewComment> GetCommentValue(Func<Comment, bool> func, int Count)
         {
-            return _CommentServices.Get().Result.Where(func).Take(Count).OrderByDescending(x=>x.CommemtDate).Select(x => new ViewComment
+            return _CommentServices.Get().Result.Where(func).OrderByDescending(x=>x.CommemtDate).Take(Count).Select(x => new ViewComment
             {
                 Name = x.Name,
                 NameFirstLetter = x.Name?.FirstOrDefault().ToString(),
@@ -102,7 +102,7 @@ namespace DordStreamAdmin
         private IEnumerable<ViewMessage> GetMessageValue(Func<Mail, bool> func, int Count,
             MailStatus mailStatus)
         {
-            return _MailService.Get(mailStatus).Result.Where(func).Take(Count).OrderByDescending(x=>x.MessageDate).Select(x => new ViewMessage
+            return _MailService.Get(mailStatus).Result.Where(func).OrderByDescending(x=>x.MessageDate).Take(Count).Select(x => new ViewMessage
             {
                 FromName = x.FromName,
                 Type = EmailService.GetMailStatus(mailStatus),
