@@ -22,7 +22,7 @@ namespace DordStreamAdmin
         private IFileService _FileService;
 
 
-        private int MaxCount => int.Parse(Configuration["MaxCount"].ToString());
+        private int MaxCount => int.Parse(Configuration["MaxCount"]);
         public int TotalPost => _PostService.Get(x => x.Id > 0).Result.Count();
 
         public int TotalPostDraft =>
@@ -125,7 +125,7 @@ namespace DordStreamAdmin
                 viewPosts = GetPostValue(x=>x.Post.Id > 0,MaxCount);
             };
             _PostService.UpdateLabelName(postId, LabelName).Wait();
-            return Task.FromResult<IEnumerable<ViewPost>>(viewPosts);
+            return Task.FromResult(viewPosts);
         }
 
         private void DeleteFileFromServer(string HtmlContent)
@@ -158,7 +158,7 @@ namespace DordStreamAdmin
                 viewPosts = GetPostValue(x=>x.Post.Id > 0,MaxCount);
             };
             _PostService.Delete(postId).Wait();
-            return Task.FromResult<IEnumerable<ViewPost>>(viewPosts);
+            return Task.FromResult(viewPosts);
         }
 
         public Task<IEnumerable<ViewPost>> DeletePost(IEnumerable<string> postIds)
@@ -356,8 +356,7 @@ namespace DordStreamAdmin
         public Task<IEnumerable<ViewComment>> DeleteComment(IEnumerable<string> PostIds, IEnumerable<string> CommentIds)
         {
             _CommentServices.Delete(CommentIds,PostIds).Wait();
-            var value = GetCommentValue(x=>x.Id > 0,MaxCount);
-            return Task.FromResult(value);
+            return Task.FromResult(GetCommentValue(x=>x.Id > 0,MaxCount));
         }
 
         public Task<IEnumerable<ViewComment>> GetCommentByDate(string Date)
